@@ -209,6 +209,13 @@ public class BlockPlayer : Player
         ultimateProp.SetActive(isActive);
     }
 
+    [ClientRpc]
+    void OnChangeDataClientRpc(int meter, BlockPlayerState state)
+    {
+        ultimateMeter = meter;
+        playerState = state;
+    }
+
     [ServerRpc]
     public void QueueFastBlockServerRpc()
     {

@@ -1,0 +1,6 @@
+using Unity.Netcode;
+
+public abstract class PlayerInputBinder : NetworkBehaviour
+{
+    public abstract void SetupInput();
+}
