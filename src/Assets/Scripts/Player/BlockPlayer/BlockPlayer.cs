@@ -45,6 +45,7 @@ public class BlockPlayer : Player
         public Vector3 pointerTarget = Vector3.zero;
 
         public GameObject executionProp;
+        public BlockPlayer player;
 
         float gridMin;
         float gridMax;
@@ -124,7 +125,7 @@ public class BlockPlayer : Player
                 return;
             }
 
-            SetRotationClientRpc(initialRot.eulerAngles);
+            player.SetRotationClientRpc(initialRot.eulerAngles);
 
             switch (direction)
             {
@@ -153,13 +154,7 @@ public class BlockPlayer : Player
             Vector3 currentRotation = executionProp.transform.rotation.eulerAngles;
             currentRotation.x = 180;
 
-            SetRotationClientRpc(currentRotation);
-        }
-
-        [ClientRpc]
-        void SetRotationClientRpc(Vector3 currentRotation)
-        {
-            executionProp.transform.rotation = Quaternion.Euler(currentRotation);
+            player.SetRotationClientRpc(currentRotation);
         }
 
         public void Execute(BlockGrid blockGrid)
@@ -186,6 +181,7 @@ public class BlockPlayer : Player
             ultimateLength = 3,
             pointAtTarget = true,
             executionProp = ultimateProp,
+            player = this,
         };
 
         if (!IsServer)
@@ -207,6 +203,12 @@ public class BlockPlayer : Player
     void SetUtlimatePropActiveClientRpc(bool isActive)
     {
         ultimateProp.SetActive(isActive);
+    }
+
+    [ClientRpc]
+    void SetRotationClientRpc(Vector3 currentRotation)
+    {
+        ultimateProp.transform.rotation = Quaternion.Euler(currentRotation);
     }
 
     [ClientRpc]
