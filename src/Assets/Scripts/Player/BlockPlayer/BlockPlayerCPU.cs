@@ -33,7 +33,7 @@ public class BlockPlayerCPU : PlayerCPU
                 };
 
                 System.Random random = new System.Random();
-                Direction dir = (Direction)dirs.GetValue(random.Next(dirs.Length));
+                Direction dir = dirs[random.Next(dirs.Length)];
 
                 player.ManageShiftInput(dir);
             }
