@@ -196,11 +196,11 @@ public class BlockPlayer : Player
         blockGrid.QueueNewBlockServerRpc(playerActiveBlockGroupID);
         playerActiveBlockGroupID = blockGrid.GetActiveBlockID();
 
-        SetUtlimatePropActiveClientRpc(false);
+        SetUltimatePropActiveClientRpc(false);
     }
 
     [ClientRpc]
-    void SetUtlimatePropActiveClientRpc(bool isActive)
+    void SetUltimatePropActiveClientRpc(bool isActive)
     {
         ultimateProp.SetActive(isActive);
     }
@@ -288,7 +288,7 @@ public class BlockPlayer : Player
 
         if (SpendMeter(50))
         {
-            SetUtlimatePropActiveClientRpc(true);
+            SetUltimatePropActiveClientRpc(true);
 
             //We are using shift so we can get feedback from start
             ManageShiftInput(Direction.Down);
@@ -345,7 +345,7 @@ public class BlockPlayer : Player
 
         if(ultimate.HasEnded())
         {
-            SetUtlimatePropActiveClientRpc(false);
+            SetUltimatePropActiveClientRpc(false);
 
             playerState = BlockPlayerState.DropBlocks;
         }
