@@ -12,7 +12,7 @@ public abstract class UtilityAction
     public abstract void TakeAction(Player controller);
 
     //True once each decision tick, a random time between min and max after the last one
-    protected bool PerfomAction()
+    protected bool PerformAction()
     {
         if (Time.time < nextDecisionTime)
         {

@@ -20,7 +20,7 @@ public class BlockPlayerCPU : PlayerCPU
 
         public override void TakeAction(Player controller)
         {
-            if (PerfomAction() == false) return;
+            if (PerformAction() == false) return;
 
             //Decide target
             BlockPlayer player = controller as BlockPlayer;
