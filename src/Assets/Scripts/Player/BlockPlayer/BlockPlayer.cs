@@ -206,9 +206,9 @@ public class BlockPlayer : Player
     }
 
     [ClientRpc]
-    void SetRotationClientRpc(Vector3 currentRotation)
+    void SetRotationClientRpc(Vector3 rotation)
     {
-        ultimateProp.transform.rotation = Quaternion.Euler(currentRotation);
+        ultimateProp.transform.rotation = Quaternion.Euler(rotation);
     }
 
     [ClientRpc]
